@@ -1,0 +1,76 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace com.priroza {
+	/// <summary>
+	/// Label whose height follows its word-wrapped text at the current width; AutoSize is off so
+	/// height is set here instead.
+	/// </summary>
+	public class GrowLabel : Label {
+		public GrowLabel() {
+			AutoSize = false;
+		}
+
+		private void resizeLabel() {
+			needsRecompute = true;
+			try {
+				// Parent may be null before the label is placed; the empty catch leaves the height
+				// unchanged then.
+				Height = GetPreferredSize(Parent.ClientSize).Height;
+			} catch {
+			}
+		}
+
+		Size lastProposedSize, lastParentClientSize, lastPreferredSize;
+		bool needsRecompute = true;
+
+		public override System.Drawing.Size GetPreferredSize(System.Drawing.Size proposedSize) {
+			try {
+				Size parentClientSize = new Size();
+				if (Parent != null) {
+					parentClientSize = Parent.ClientSize;
+				}
+				// Measurement is cached and redone only when the proposed size, the parent's
+				// client size or the content changed.
+				if (needsRecompute || lastProposedSize != proposedSize || lastParentClientSize != parentClientSize) {
+					needsRecompute = false;
+					lastProposedSize = proposedSize;
+					lastParentClientSize = parentClientSize;
+					// A zero proposed width means no constraint, so the parent's client width is
+					// used for wrapping.
+					if (proposedSize.Width == 0 && Parent != null) {
+						proposedSize = parentClientSize;
+					}
+					lastPreferredSize = new Size(proposedSize.Width, int.MaxValue);
+					lastPreferredSize = TextRenderer.MeasureText(Text, Font, lastPreferredSize, TextFormatFlags.WordBreak);
+					// Width 0 leaves the layout free to choose the width; only the measured height
+					// matters.
+					lastPreferredSize.Width = 0;
+				}
+				return lastPreferredSize;
+			} catch {
+				return proposedSize;
+			}
+		}
+
+		protected override void OnPaint(PaintEventArgs e) {
+			TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(0, 0, Width, int.MaxValue), ForeColor, TextFormatFlags.WordBreak);
+		}
+
+		protected override void OnTextChanged(EventArgs e) {
+			base.OnTextChanged(e);
+			resizeLabel();
+		}
+
+		protected override void OnFontChanged(EventArgs e) {
+			base.OnFontChanged(e);
+			resizeLabel();
+		}
+
+		protected override void OnSizeChanged(EventArgs e) {
+			base.OnSizeChanged(e);
+			resizeLabel();
+		}
+	}
+}
