@@ -55,7 +55,7 @@ namespace com.priroza {
 		}
 
 		protected override void OnPaint(PaintEventArgs e) {
-			TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(0, 0, Width, int.MaxValue), ForeColor, TextFormatFlags.WordBreak);
+			TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(0, 0, Width, Height), ForeColor, TextFormatFlags.WordBreak);
 		}
 
 		protected override void OnTextChanged(EventArgs e) {
@@ -68,9 +68,16 @@ namespace com.priroza {
 			resizeLabel();
 		}
 
+		int lastWidth = -1;
+
 		protected override void OnSizeChanged(EventArgs e) {
 			base.OnSizeChanged(e);
-			resizeLabel();
+			// Only a new width changes the wrapping; resizing on a height set by the layout would
+			// fight the layout without end.
+			if (Width != lastWidth) {
+				lastWidth = Width;
+				resizeLabel();
+			}
 		}
 	}
 }

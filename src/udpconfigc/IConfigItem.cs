@@ -1,5 +1,3 @@
-using com.priroza.udpconfigc.Model;
-
 namespace com.priroza.udpconfigc
 {
     /// <summary>

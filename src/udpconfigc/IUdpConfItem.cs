@@ -1,6 +1,3 @@
-using com.priroza.udpconfigc.Domain.Entities;
-using com.priroza.udpconfigc.Model;
-
 namespace com.priroza.udpconfigc
 {
     /// <summary>

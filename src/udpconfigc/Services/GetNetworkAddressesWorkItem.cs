@@ -35,7 +35,7 @@ namespace com.priroza.udpconfigc.Services
 
             // Each ip4 entry is an object with itrf, addr, mask and gateway fields; entries for
             // other interfaces are skipped.
-            var ip4Addreses = (IEnumerable<object>)result["ip4"];
+            var ip4Addreses = (System.Collections.IEnumerable)result["ip4"];
             foreach (IDictionary<string, object> adr in ip4Addreses)
             {
                 if (adr["itrf"] as string == mainInterface)

@@ -1,4 +1,3 @@
-using com.priroza.udpconfigc.udpconfig;
 using System;
 using System.Collections.Generic;
 using System.Linq;

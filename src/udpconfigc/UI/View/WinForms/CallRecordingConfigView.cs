@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using com.priroza.udpconfigc.Localization.WinForms;
 using com.priroza.udpconfigc.UI.Presenter;
-using L = com.priroza.udpconfigc.Localization.WinForms.LocalizationExtensions;
 
 namespace com.priroza.udpconfigc.UI.View.WinForms {
 	/// <summary>

@@ -10,7 +10,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
     /// <summary>
     /// Displays the tree of all config items.
     /// </summary>
-    public class DeviceTreeView : DeviceTreeViewPresenter, IDeviceTreeView
+    public class DeviceTreeView : DeviceTreeViewPresenter, IDeviceTreeView, ILocalizableComponent
     {
         bool cancelingSelection;
         bool cancelingStage2;
@@ -430,8 +430,8 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             this.listView.SmallImageList = null;
             this.listView.StateImageList = null;
             this.listView.TabIndex = 0;
-            this.listView.SubItemBeginEditing += new com.priroza.udpconfigc.UI.View.WinForms.SubItemEventHandler(this.listView_SubItemBeginEditing);
-            this.listView.SubItemEndEditing += new com.priroza.udpconfigc.UI.View.WinForms.SubItemEndEditingEventHandler(this.listView_SubItemEndEditing);
+            this.listView.SubItemBeginEditing += new com.priroza.udpconfigc.SubItemEventHandler(this.listView_SubItemBeginEditing);
+            this.listView.SubItemEndEditing += new com.priroza.udpconfigc.SubItemEndEditingEventHandler(this.listView_SubItemEndEditing);
             this.listView.ItemSelectionChanged += new System.EventHandler<System.Windows.Forms.ListViewItemSelectionChangedEventArgs>(this.listView_ItemSelectionChanged);
             this.listView.ClientSizeChanged += new System.EventHandler(this.listView_ClientSizeChanged);
             // 

@@ -220,8 +220,8 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             this.listViewServers.SmallImageList = null;
             this.listViewServers.StateImageList = null;
             this.listViewServers.TabIndex = 0;
-            this.listViewServers.SubItemClicked += new com.priroza.udpconfigc.UI.View.WinForms.SubItemEventHandler(this.listViewServers_SubItemClicked);
-            this.listViewServers.SubItemEndEditing += new com.priroza.udpconfigc.UI.View.WinForms.SubItemEndEditingEventHandler(this.listViewServers_SubItemEndEditing);
+            this.listViewServers.SubItemClicked += new com.priroza.udpconfigc.SubItemEventHandler(this.listViewServers_SubItemClicked);
+            this.listViewServers.SubItemEndEditing += new com.priroza.udpconfigc.SubItemEndEditingEventHandler(this.listViewServers_SubItemEndEditing);
             this.listViewServers.SizeChanged += new System.EventHandler(this.listViewServers_SizeChanged);
 
             // 

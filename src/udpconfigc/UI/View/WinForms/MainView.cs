@@ -13,7 +13,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
 
 	}
 
-	public partial class MainView : MainViewPresenter, IMainView
+	public partial class MainView : MainViewPresenter, IMainView, ILocalizableComponent
 	{
 		private L.AutoUpdater localizationUpdater;
 

@@ -252,7 +252,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             // 
             // groupBoxIp
             // 
-            this.groupBoxIp.AutoSize = true;
+            this.groupBoxIp.AutoSize = false;
             this.groupBoxIp.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.groupBoxIp.Controls.Add(this.tableLayoutPanelIPConfiguration);
             this.groupBoxIp.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -313,7 +313,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             // 
             // groupBoxStatus
             // 
-            this.groupBoxStatus.AutoSize = true;
+            this.groupBoxStatus.AutoSize = false;
             this.groupBoxStatus.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.groupBoxStatus.Controls.Add(this.tableLayoutPanelStatus);
             this.groupBoxStatus.Dock = System.Windows.Forms.DockStyle.Fill;
