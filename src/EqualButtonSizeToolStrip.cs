@@ -147,8 +147,9 @@ namespace com.priroza {
 			int maxLines = 0;
 			foreach (ToolStripItem item in Items) {
 				if (isButton(item)) {
-					// Counts newline characters, so a single-line label counts as 0 lines.
-					int lines = countNumberOfLines(item.Text.Trim(new char[] { '\n' }));
+					// Counts newline characters, so a single-line label counts as 0 lines. Mono leaves a new
+					// item's text null.
+					int lines = countNumberOfLines((item.Text ?? string.Empty).Trim(new char[] { '\n' }));
 					if (lines > maxLines) {
 						maxLines = lines;
 					}

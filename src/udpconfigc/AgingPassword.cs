@@ -1,6 +1,7 @@
 namespace com.priroza.udpconfigc
 {
     using System;
+    using System.Threading;
 
     /// <summary>
     /// Aging password, invalidated after a certain time of inactivity.
@@ -10,6 +11,8 @@ namespace com.priroza.udpconfigc
         private string password = null;
         DateTime lastUsed = DateTime.MinValue;
         private TimeSpan timeout = TimeSpan.Zero;
+        private Timer expiryTimer;
+        private SynchronizationContext synchronizationContext;
 
         #region Events
 
@@ -64,7 +67,7 @@ namespace com.priroza.udpconfigc
                 {
                     // refresh timeout
 
-                    lastUsed = DateTime.Now;
+                    Touch();
                 }
 
                 return password;
@@ -73,7 +76,7 @@ namespace com.priroza.udpconfigc
             {
                 // Setting refreshes the timeout even when the value is unchanged, but
                 // PasswordChanged fires only on a real change.
-                lastUsed = DateTime.Now;
+                Touch();
 
                 if (password != value)
                 {
@@ -99,6 +102,48 @@ namespace com.priroza.udpconfigc
             }
 
             OnPasswordInvalidated();
+        }
+
+        /// <summary>
+        /// Marks the password as used now. Once it is left unused for the timeout, it is
+        /// invalidated on the thread that used it last, so the page locks without being asked.
+        /// </summary>
+        private void Touch()
+        {
+            lastUsed = DateTime.Now;
+            synchronizationContext = SynchronizationContext.Current;
+            if (expiryTimer == null)
+            {
+                expiryTimer = new Timer(delegate
+                {
+                    if (synchronizationContext != null)
+                    {
+                        synchronizationContext.Post(delegate { CheckExpiry(); }, null);
+                    }
+                    else
+                    {
+                        CheckExpiry();
+                    }
+                });
+            }
+            expiryTimer.Change(timeout, System.Threading.Timeout.InfiniteTimeSpan);
+        }
+
+        private void CheckExpiry()
+        {
+            if (password != null)
+            {
+                TimeSpan left = lastUsed + timeout - DateTime.Now;
+                if (left < TimeSpan.Zero)
+                {
+                    Invalidate();
+                }
+                else
+                {
+                    // The timer fired early, or the password was used meanwhile.
+                    expiryTimer.Change(left + TimeSpan.FromMilliseconds(1), System.Threading.Timeout.InfiniteTimeSpan);
+                }
+            }
         }
 
         #region Event Invocators

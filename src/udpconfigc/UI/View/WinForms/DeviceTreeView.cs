@@ -13,7 +13,6 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
     public class DeviceTreeView : DeviceTreeViewPresenter, IDeviceTreeView, ILocalizableComponent
     {
         bool cancelingSelection;
-        bool cancelingStage2;
         bool handleListViewItemRemoved = true;
         bool handleSelectedIndexChanged = true;
         bool handleTreeUpdate = true;
@@ -304,8 +303,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
         /// <summary>
         /// Runs for every selection change unless a restore is underway. A refused deselect starts
         /// a cancel sequence: the next selected event restores the saved selection after the
-        /// current event has finished (first BeginInvoke), and the one after that restores again
-        /// and clears both cancel flags (second BeginInvoke).
+        /// current event has finished and ends the sequence.
         /// </summary>
         private void listView_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
         {
@@ -333,27 +331,16 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                             Presenter.NewItemSelected(item);
                             SaveSelectedItemId();
                         }
-                        else if (cancelingStage2)
-                        {
-                            // Second step of a refused change: restore again once the pending
-                            // events have run, then leave canceling mode so that normal selection
-                            // handling resumes.
-                            BeginInvoke((MethodInvoker)(() =>
-                            {
-                                RestoreSelectedItem();
-                                cancelingStage2 = false;
-                                cancelingSelection = false;
-                            }));
-                        }
                         else
                         {
-                            // First step of a refused change: the restore is posted because
-                            // changing Selected inside this handler would re-enter it while the
-                            // list view is still changing selection.
+                            // A refused change: the restore is posted because changing Selected
+                            // inside this handler would re-enter it while the list view is still
+                            // changing selection. No further selection event follows the click,
+                            // so normal selection handling resumes after the restore.
                             BeginInvoke((MethodInvoker)(() =>
                             {
                                 RestoreSelectedItem();
-                                cancelingStage2 = true;
+                                cancelingSelection = false;
                             }));
                         }
                     }

@@ -93,7 +93,12 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
 
         private void listViewServers_SizeChanged(object sender, EventArgs e)
         {
-            this.listViewServers.Columns[0].Width = this.listViewServers.ListViewClientSize.Width;
+            // Mono auto-scales the designer sizes at the end of InitializeComponent, before the
+            // constructor has given the list its column.
+            if (this.listViewServers.Columns.Count > 0)
+            {
+                this.listViewServers.Columns[0].Width = this.listViewServers.ListViewClientSize.Width;
+            }
         }
 
         private void listViewServers_SubItemClicked(object sender, SubItemEventArgs e)

@@ -157,10 +157,9 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
         /// </summary>
         public override Size GetPreferredSize(Size proposedSize)
         {
-            Size list = preferredListViewClientSize + (listView.Size - listView.ClientSize);
             Size size = flowLayoutPanelButtons.GetPreferredSize(Size.Empty);
-            size.Width = Math.Max(size.Width, list.Width);
-            size.Height += list.Height + labelItem.Height + (labelTitle.Visible ? labelTitle.Height : 0);
+            size.Width = Math.Max(size.Width, preferredListViewClientSize.Width);
+            size.Height += preferredListViewClientSize.Height + labelItem.Height + (labelTitle.Visible ? labelTitle.Height : 0);
             return size + Padding.Size;
         }
 

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using com.priroza.udpconfigc.UI.Presenter;
+using com.priroza.udpconfigc.UI.View.WinForms;
+using Xunit;
+
+namespace com.priroza.udpconfigc.Tests
+{
+    /// <summary>
+    /// The network settings page of a device item that has no host above it, so that nothing
+    /// probes the addresses it is given. 240.0.0.0/4 is reserved and never routed.
+    /// </summary>
+    public class NetworkConfigTests
+    {
+        const string Device = "SN0002 eth0 127.0.0.2 255.0.0.0 127.0.0.1 secret";
+
+        /// <summary>Opens the item's page as the main presenter does on selection.</summary>
+        static NetworkConfigView Open(App app, NetworkConfigItem item, out NetworkConfigPresenter presenter)
+        {
+            presenter = (NetworkConfigPresenter)new PresenterFactory(app.Views).CreateConfigPresenter(item);
+            presenter.Init();
+            presenter.Activate();
+            NetworkConfigView page = app.Page<NetworkConfigView>();
+            Ui.WaitFor(() => !page.Invalid, "the settings");
+            return page;
+        }
+
+        static void AnswerPassword(string password)
+        {
+            Ui.Answer(form => form.Name == "PasswordDialog", form =>
+            {
+                Ui.Find<TextBox>(form, "textBoxPassword").Text = password;
+                Ui.Find<Button>(form, "buttonOk").PerformClick();
+            });
+        }
+
+        [Fact]
+        public void TemporaryChange_ChecksThePasswordThenSavesAndReadsBack()
+        {
+            string devices = Ui.Devices(Device);
+            Ui.Run(delegate
+            {
+                using (App app = new App())
+                {
+                    NetworkConfigPresenter presenter;
+                    NetworkConfigView page = Open(app, new NetworkConfigItem("SN0002", new AgingPassword()), out presenter);
+                    Assert.True(page.Locked);
+                    AppTests.Type(page, "ipAddressControlAddress", "240");
+
+                    List<string> texts = new List<string>();
+                    AnswerPassword("wrong");
+                    Ui.AnswerMessageBox("OK", texts);
+                    AnswerPassword("secret");
+                    Ui.Find<Button>(page, "buttonChange").PerformClick();
+
+                    Ui.WaitFor(() => File.ReadAllText(devices).Contains("SN0002 eth0 240.0.0.2 255.0.0.0"), "the device to take the address");
+                    Ui.WaitFor(() => !page.Processing && !page.Invalid, "the settings read back");
+                    Assert.Equal(IPAddress.Parse("240.0.0.2"), page.Eth0IpV4Address);
+                    Assert.Equal(new[] { "The password is not correct." }, texts);
+                    Assert.False(page.Locked);
+                }
+            });
+        }
+
+        [Fact]
+        public void TemporaryChange_RefusesAnInvalidNetmaskOrAddress()
+        {
+            string devices = Ui.Devices(Device);
+            Ui.Run(delegate
+            {
+                using (App app = new App())
+                {
+                    NetworkConfigPresenter presenter;
+                    NetworkConfigView page = Open(app, new NetworkConfigItem("SN0002", new AgingPassword()), out presenter);
+                    List<string> texts = new List<string>();
+                    AnswerPassword("secret");
+                    Ui.AnswerMessageBox("OK", texts);
+                    page.Eth0IpV4Netmask = IPAddress.Parse("255.0.255.0");
+                    presenter.ChangeClicked();
+                    Ui.WaitFor(() => texts.Count == 1, "the netmask to be refused");
+
+                    Ui.AnswerMessageBox("OK", texts);
+                    page.Eth0IpV4Netmask = IPAddress.Parse("255.0.0.0");
+                    page.Eth0IpV4Address = IPAddress.Parse("127.0.0.9");
+                    presenter.ChangeClicked();
+                    Ui.WaitFor(() => texts.Count == 2, "the loopback address to be refused");
+
+                    Assert.Equal(new[] { "255.0.255.0 is not a valid netmask.", "127.0.0.9 is not a valid IP v4 address for given netmask." }, texts);
+                    Assert.Contains(Device, File.ReadAllText(devices));
+                }
+            });
+        }
+
+        [Fact]
+        public void Password_IsForgottenWhenIdleAndThePageLocks()
+        {
+            Ui.Devices(Device);
+            Ui.Run(delegate
+            {
+                using (App app = new App())
+                {
+                    AgingPassword password = new AgingPassword(TimeSpan.FromMilliseconds(500));
+                    NetworkConfigPresenter presenter;
+                    NetworkConfigView page = Open(app, new NetworkConfigItem("SN0002", password), out presenter);
+                    AnswerPassword("secret");
+                    presenter.UnlockClicked();
+                    Assert.False(page.Locked);
+
+                    Ui.WaitFor(() => page.Locked, "the page to lock", 5);
+                    Assert.Null(password.Password);
+                }
+            });
+        }
+
+        [Fact]
+        public void LaunchBrowser_OpensTheDevicePage()
+        {
+            Ui.Devices(Device);
+            Ui.Run(delegate
+            {
+                using (App app = new App())
+                {
+                    NetworkConfigPresenter presenter;
+                    Open(app, new NetworkConfigItem("SN0002", new AgingPassword()), out presenter);
+                    // Mono cannot open a URL through Process.Start: the path reaches it and stops there.
+                    Assert.Throws<Win32Exception>(() => presenter.LaunchBrowserClicked());
+                }
+            });
+        }
+    }
+}
