@@ -71,6 +71,7 @@ namespace com.priroza.udpconfigc.Tests
                         ComboBox translation = grid.Controls.OfType<ComboBox>().Last();
                         translation.SelectedItem = "Deutsch";
                         Assert.Equal("Übersetzungswerkzeug", tool.Text);
+                        Assert.Equal("Übersetzungswerkzeug", grid.Rows.Cast<DataGridViewRow>().Single(r => ((L.Key)r.Cells[0].Value).MsgId == "Translation Tool").Cells[1].Value);
 
                         // Clear one German text, save, and find it again as untranslated.
                         grid.Rows[5].Selected = true;

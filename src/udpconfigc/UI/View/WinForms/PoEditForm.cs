@@ -263,7 +263,8 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
         private void comboBoxHeaderReference_SelectedValueChanged(object sender, EventArgs e) {
             this.dataGridViewTranslations.Columns[0].DataPropertyName = comboBoxHeaderReference.Text;
             // After the DataPropertyName changes, the grid is bound again so the column shows the
-            // newly chosen field.
+            // newly chosen field. Mono binds anew only when the data source itself changes.
+            this.dataGridViewTranslations.DataSource = null;
             this.dataGridViewTranslations.DataSource = translations;
             int rowIndex = GetSelectedRowIndex();
             UpdateTextBoxesFromSelectedRow(rowIndex);
@@ -272,6 +273,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
 
         private void comboBoxHeaderTranslation_SelectedValueChanged(object sender, EventArgs e) {
             this.dataGridViewTranslations.Columns[1].DataPropertyName = comboBoxHeaderTranslation.Text;
+            this.dataGridViewTranslations.DataSource = null;
             this.dataGridViewTranslations.DataSource = translations;
             int rowIndex = GetSelectedRowIndex();
             UpdateTextBoxesFromSelectedRow(rowIndex);
