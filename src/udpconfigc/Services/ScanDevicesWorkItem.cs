@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 
 namespace com.priroza.udpconfigc.Services
@@ -47,7 +48,7 @@ namespace com.priroza.udpconfigc.Services
                         results.Add(new ScanResult(ip, fields[0]));
                     }
                 },
-                delegate(System.IO.StreamWriter stdIn)
+                delegate(StreamWriter stdIn)
                 {
                     foreach (string host in hosts)
                     {

@@ -16,7 +16,7 @@ namespace com.priroza.udpconfigc.Services
         /// <summary>
         /// Pause between two rounds of a work item that delivers multiple results.
         /// </summary>
-        protected static readonly TimeSpan RepeatInterval = TimeSpan.FromSeconds(3);
+        private static readonly TimeSpan RepeatInterval = TimeSpan.FromSeconds(3);
 
         readonly AsyncCallback<T> callback;
         readonly bool useSynchronizationContext;
