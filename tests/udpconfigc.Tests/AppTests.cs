@@ -56,6 +56,22 @@ namespace com.priroza.udpconfigc.Tests
         }
 
         [Fact]
+        public void Scan_DropsTheStaleEntryOfADeviceThatMovedToAManualHost()
+        {
+            string devices = Ui.Devices("SN0002 eth0 127.0.0.4 255.0.0.0 127.0.0.1 secret");
+            Ui.Run(delegate
+            {
+                using (App app = new App("127.0.0.2"))
+                {
+                    Ui.WaitFor(() => app.Row("SN0002 (127.0.0.4)") != null, "the device at its first address");
+                    File.WriteAllLines(devices, new[] { Device2 });
+                    Ui.WaitFor(() => app.Row("SN0002 (127.0.0.2)") != null, "the device at the manual host");
+                    Ui.WaitFor(() => app.Row("SN0002 (127.0.0.4)") == null, "the stale entry to go");
+                }
+            });
+        }
+
+        [Fact]
         public void AddHost_EnterAddsIt_EscapeAndEmptyAddNothing()
         {
             Ui.Devices();
