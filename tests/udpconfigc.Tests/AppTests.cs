@@ -180,7 +180,11 @@ namespace com.priroza.udpconfigc.Tests
                     Assert.Equal(IPAddress.Parse("127.0.0.2"), page.Eth0IpV4Address);
                     Assert.Equal(IPAddress.Parse("255.0.0.0"), page.Eth0IpV4Netmask);
                     Assert.Equal(IPAddress.Parse("127.0.0.1"), page.Eth0IpV4Gateway);
-                    Assert.NotEqual("", Ui.Find<GrowLabel>(page, "labelStatus").Text);
+                    // No web service answers: the whole two-line status shows in its box.
+                    GrowLabel status = Ui.Find<GrowLabel>(page, "labelStatus");
+                    Ui.WaitFor(() => status.Text.StartsWith("The device answers on network requests"), "the status");
+                    Ui.Pump(200);
+                    Assert.True(status.Bottom <= status.Parent.Height && status.Parent.Bottom <= status.Parent.Parent.Height);
 
                     // A device that went away after the scan: the helper refuses the request.
                     File.WriteAllLines(devices, new[] { Device2 });

@@ -39,6 +39,16 @@ namespace com.priroza.udpconfigc.Tests
             });
         }
 
+        /// <summary>Records that the password dialog opened, and cancels it.</summary>
+        static void CancelPassword(List<string> asked)
+        {
+            Ui.Answer(form => form.Name == "PasswordDialog", form =>
+            {
+                asked.Add(form.Name);
+                form.CancelButton.PerformClick();
+            });
+        }
+
         [Fact]
         public void TemporaryChange_ChecksThePasswordThenSavesAndReadsBack()
         {
@@ -50,19 +60,34 @@ namespace com.priroza.udpconfigc.Tests
                     NetworkConfigPresenter presenter;
                     NetworkConfigView page = Open(app, new NetworkConfigItem("SN0002", new AgingPassword()), out presenter);
                     Assert.True(page.Locked);
-                    AppTests.Type(page, "ipAddressControlAddress", "240");
-
+                    Button change = Ui.Find<Button>(page, "buttonChange");
                     List<string> texts = new List<string>();
+                    List<string> asked = new List<string>();
+
+                    // A wrong password, then Cancel: the edit is discarded and the page stays usable.
+                    AppTests.Type(page, "ipAddressControlAddress", "240");
                     AnswerPassword("wrong");
                     Ui.AnswerMessageBox("OK", texts);
-                    AnswerPassword("secret");
-                    Ui.Find<Button>(page, "buttonChange").PerformClick();
+                    CancelPassword(asked);
+                    change.PerformClick();
+                    Ui.WaitFor(() => !page.Processing && !page.Invalid, "the settings read again");
+                    Assert.True(Ui.Find<Control>(page, "ipAddressControlAddress").Enabled);
 
+                    AppTests.Type(page, "ipAddressControlAddress", "240");
+                    AnswerPassword("secret");
+                    change.PerformClick();
                     Ui.WaitFor(() => File.ReadAllText(devices).Contains("SN0002 eth0 240.0.0.2 255.0.0.0"), "the device to take the address");
                     Ui.WaitFor(() => !page.Processing && !page.Invalid, "the settings read back");
                     Assert.Equal(IPAddress.Parse("240.0.0.2"), page.Eth0IpV4Address);
-                    Assert.Equal(new[] { "The password is not correct." }, texts);
                     Assert.False(page.Locked);
+
+                    // A second change within the timeout needs no password.
+                    CancelPassword(asked);
+                    AppTests.Type(page, "ipAddressControlAddress", "241");
+                    change.PerformClick();
+                    Ui.WaitFor(() => File.ReadAllText(devices).Contains("SN0002 eth0 241.0.0.2 255.0.0.0"), "the second change");
+                    Assert.Equal(new[] { "The password is not correct." }, texts);
+                    Assert.Equal(new[] { "PasswordDialog" }, asked);
                 }
             });
         }
@@ -91,6 +116,7 @@ namespace com.priroza.udpconfigc.Tests
                     Ui.WaitFor(() => texts.Count == 2, "the loopback address to be refused");
 
                     Assert.Equal(new[] { "255.0.255.0 is not a valid netmask.", "127.0.0.9 is not a valid IP v4 address for given netmask." }, texts);
+                    Assert.True(Ui.Find<Control>(page, "ipAddressControlAddress").Enabled);
                     Assert.Contains(Device, File.ReadAllText(devices));
                 }
             });
@@ -113,6 +139,13 @@ namespace com.priroza.udpconfigc.Tests
 
                     Ui.WaitFor(() => page.Locked, "the page to lock", 5);
                     Assert.Null(password.Password);
+
+                    // The next change asks for the password again.
+                    List<string> asked = new List<string>();
+                    CancelPassword(asked);
+                    page.Eth0IpV4Address = IPAddress.Parse("240.0.0.2");
+                    presenter.ChangeClicked();
+                    Assert.Equal(new[] { "PasswordDialog" }, asked);
                 }
             });
         }

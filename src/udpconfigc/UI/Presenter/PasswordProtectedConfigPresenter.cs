@@ -58,8 +58,9 @@ namespace com.priroza.udpconfigc.UI.Presenter
 		{
 			String newPassword = agingPassword.Password;
 			// A null value means the password has expired or been invalidated. The last good
-			// password is kept, and only the lock state changes.
+			// password is kept, the page locks, and the next change asks for the password again.
 			if ( newPassword != null ) password = newPassword;
+			else passwordIsOk = false;
 			this.view.Locked = ( newPassword == null );
 			return ( this.view.Locked == false );
 		}

@@ -313,7 +313,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             // 
             // groupBoxStatus
             // 
-            this.groupBoxStatus.AutoSize = false;
+            this.groupBoxStatus.AutoSize = true;
             this.groupBoxStatus.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.groupBoxStatus.Controls.Add(this.tableLayoutPanelStatus);
             this.groupBoxStatus.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -331,7 +331,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             this.tableLayoutPanelStatus.ColumnCount = 1;
             this.tableLayoutPanelStatus.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanelStatus.Controls.Add(this.labelStatus, 0, 0);
-            this.tableLayoutPanelStatus.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanelStatus.Dock = System.Windows.Forms.DockStyle.Top;
             this.tableLayoutPanelStatus.Location = new System.Drawing.Point(3, 16);
             this.tableLayoutPanelStatus.Name = "tableLayoutPanelStatus";
             this.tableLayoutPanelStatus.RowCount = 1;

@@ -61,8 +61,9 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
         }
 
         /// <summary>
-        /// OK hands the password to validate; a refused password is told, and the user may try
-        /// again or cancel.
+        /// OK hands the password to validate once the dialog has closed, so that the view does not
+        /// save the state of controls that the open dialog disables; a refused password is told,
+        /// and the user may try again or cancel.
         /// </summary>
         public string ShowPasswordDialog(string expectedPassword, PasswordValidateDelegate validate) {
             using (Form dialog = new Form()) {
@@ -78,6 +79,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
                 textBoxPassword.Dock = DockStyle.Fill;
                 textBoxPassword.Name = "textBoxPassword";
                 textBoxPassword.UseSystemPasswordChar = true;
+                buttonOk.DialogResult = DialogResult.OK;
                 buttonOk.Name = "buttonOk";
                 buttonOk.Text = L.sOf("OK");
                 buttonCancel.DialogResult = DialogResult.Cancel;
@@ -108,17 +110,14 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
                 dialog.StartPosition = FormStartPosition.CenterParent;
                 dialog.Text = L.sOf("Password");
 
-                buttonOk.Click += delegate {
+                while (dialog.ShowDialog(this) == DialogResult.OK) {
                     if (validate == null || validate(textBoxPassword.Text, expectedPassword)) {
-                        dialog.DialogResult = DialogResult.OK;
-                    } else {
-                        ShowMessageBox(L.sOf("Error"), L.sOf("The password is not correct."), MessageBoxIconType.Error, MessageBoxAnswer.Ok, MessageBoxAnswer.Ok);
-                        textBoxPassword.SelectAll();
-                        textBoxPassword.Focus();
+                        return textBoxPassword.Text;
                     }
-                };
-
-                return dialog.ShowDialog(this) == DialogResult.OK ? textBoxPassword.Text : String.Empty;
+                    ShowMessageBox(L.sOf("Error"), L.sOf("The password is not correct."), MessageBoxIconType.Error, MessageBoxAnswer.Ok, MessageBoxAnswer.Ok);
+                    textBoxPassword.SelectAll();
+                }
+                return String.Empty;
             }
         }
     }
