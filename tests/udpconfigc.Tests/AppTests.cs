@@ -56,6 +56,19 @@ namespace com.priroza.udpconfigc.Tests
         }
 
         [Fact]
+        public void Scan_StartsWithAnEmptyHostList()
+        {
+            Ui.Devices(Device2);
+            Ui.Run(delegate
+            {
+                using (App app = new App(""))
+                {
+                    Ui.WaitFor(() => app.Row("SN0002 (127.0.0.2)") != null, "the scanned device");
+                }
+            });
+        }
+
+        [Fact]
         public void Scan_DropsTheStaleEntryOfADeviceThatMovedToAManualHost()
         {
             string devices = Ui.Devices("SN0002 eth0 127.0.0.4 255.0.0.0 127.0.0.1 secret");
@@ -108,15 +121,24 @@ namespace com.priroza.udpconfigc.Tests
             {
                 using (App app = new App("localhost", "127.0.0.7"))
                 {
+                    Ui.WaitFor(() => ((IConfigItem)app.Row("127.0.0.7").Tag).OperationState == ConfigItemOperationState.Failure, "the scan to miss the host");
+                    app.SubRow("127.0.0.7", ConfigItemType.NetworkSettings).Selected = true;
+                    Ui.WaitFor(() => app.Title == "127.0.0.7 Network Settings", "the network page");
                     app.Row("127.0.0.7").Selected = true;
                     Ui.WaitFor(() => app.Title == "Host: 127.0.0.7", "the host page");
                     Assert.True(app.List.ButtonRemove.Enabled);
 
+                    // The removed pages ask the device for nothing more.
+                    List<string> texts = new List<string>();
+                    Ui.AnswerMessageBox("OK", texts);
                     app.List.ButtonRemove.PerformClick();
                     Ui.WaitFor(() => app.Row("127.0.0.7") == null, "the host to leave");
+                    Ui.Pump(2000);
+                    Assert.Empty(texts);
 
                     Assert.Equal(new[] { "localhost", "Network Settings" }, app.List.Items.Cast<ListViewItem>().Select(i => i.Text));
                     Assert.Empty(app.Views.MainView.ConfigControlPanel.Controls.OfType<HostConfigView>());
+                    Assert.Empty(app.Views.MainView.ConfigControlPanel.Controls.OfType<NetworkConfigView>());
                     Assert.Equal("Appliance Finder", app.Title);
                     Assert.DoesNotContain("127.0.0.7", File.ReadAllText(Ui.HostsFile));
                 }

@@ -175,6 +175,7 @@ namespace com.priroza.udpconfigc.Tests
 
     /// <summary>
     /// The program started as Program.Main joins it: views, presenters and the main window.
+    /// With no manual host hosts.xml is missing; an empty one ("") is left out of the file.
     /// </summary>
     public sealed class App : IDisposable
     {
@@ -184,7 +185,7 @@ namespace com.priroza.udpconfigc.Tests
             if (manualHosts.Length > 0)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Ui.HostsFile));
-                File.WriteAllText(Ui.HostsFile, "<hosts>" + string.Concat(manualHosts.Select(h => "<host name=\"" + h + "\" />")) + "</hosts>");
+                File.WriteAllText(Ui.HostsFile, "<hosts>" + string.Concat(manualHosts.Where(h => h != "").Select(h => "<host name=\"" + h + "\" />")) + "</hosts>");
             }
             L.ReInit();
             Views = new ViewFactory();

@@ -34,6 +34,8 @@ namespace com.priroza.udpconfigc.UI.Model
       // Runs after the root handlers are attached, so hosts added while loading raise
       // SubItemCollectionChanged and get item handlers like later additions.
       this.LoadManualHostList();
+      // Each host added restarts the scan; with no host in the list, this starts it.
+      this.rootItem.StartSubItemDiscovery();
     }
 
     void RootItem_ItemInformationBeginChange(object sender)

@@ -23,6 +23,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 		/// </summary>
 		private bool loadingModel;
 		private NetworkConfigItem networkConfigItem;
+		private HostConfigItem hostConfig;
 
 		public NetworkConfigPresenter( IPresenterFactory presenterfactory, INetworkConfigView view, NetworkConfigItem networkConfigItem ) :
 			base( presenterfactory, view, networkConfigItem )
@@ -35,12 +36,23 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			// display and reload the model if none is held.
 			this.networkConfigItem.OperationStateChanged += new OperationStateChangedEventHandler( NetworkConfigItem_OperationStateChanged );
 
-			HostConfigItem hostConfig = this.networkConfigItem.ParentItem as HostConfigItem;
-			if ( hostConfig != null )
+			this.hostConfig = this.networkConfigItem.ParentItem as HostConfigItem;
+			if ( this.hostConfig != null )
 			{
-				hostConfig.OperationStateChanged += new OperationStateChangedEventHandler( HostConfigItem_OperationStateChanged );
+				this.hostConfig.OperationStateChanged += new OperationStateChangedEventHandler( HostConfigItem_OperationStateChanged );
 			}
 			UpdateOperationState();
+		}
+
+		protected override void Dispose( Boolean disposing )
+		{
+			// The item and its host outlive a removed page: their state changes must not reload it.
+			if ( disposing )
+			{
+				this.networkConfigItem.OperationStateChanged -= new OperationStateChangedEventHandler( NetworkConfigItem_OperationStateChanged );
+				if ( this.hostConfig != null ) this.hostConfig.OperationStateChanged -= new OperationStateChangedEventHandler( HostConfigItem_OperationStateChanged );
+			}
+			base.Dispose( disposing );
 		}
 
 		private void HostConfigItem_OperationStateChanged( Object sender, OperationStateChangedEventArgs e )
