@@ -137,7 +137,9 @@ namespace com.priroza {
 				string text = base.Text;
 				pos = FixCursorPositionInMultiCharSequence(text, lastSelectionStart, pos, "¶", "\n");
 				pos = FixCursorPositionInMultiCharSequence(text, lastSelectionStart, pos, "·", "\u200B");
+				patchingText = true;
 				SelectionStart = pos;
+				patchingText = false;
 			}
 			lastSelectionStart = SelectionStart;
 			base.OnSelectionChanged(e);

@@ -55,40 +55,48 @@ namespace com.priroza.udpconfigc.Tests
                 Directory.Delete(outbox, true);
             }
             System.Environment.SetEnvironmentVariable("MAPI_OUTBOX", outbox);
-            Ui.Devices();
+            Ui.Devices("SN0002 eth0 127.0.0.2 255.0.0.0 127.0.0.1 secret");
             Ui.Run(delegate
             {
                 try
                 {
                     using (App app = new App())
                     {
+                        Ui.WaitFor(() => app.SubRow("SN0002 (127.0.0.2)", ConfigItemType.NetworkSettings) != null, "the scanned device");
+                        app.SubRow("SN0002 (127.0.0.2)", ConfigItemType.NetworkSettings).Selected = true;
                         app.Form.MainMenuStrip.Items.Cast<ToolStripItem>().Single().PerformClick();
                         Form tool = Application.OpenForms.OfType<PoEditForm>().Single();
                         Assert.Equal("Translation Tool", tool.Text);
                         DataGridView grid = Ui.Find<DataGridView>(tool, "dataGridViewTranslations");
                         Assert.Equal(File.ReadAllLines(Path.Combine(Constants.AssemblyFolder, "po", "en.po")).Count(l => l.StartsWith("msgid ")) - 1, grid.Rows.Count);
 
+                        // The language chosen for the translations is the program's too.
                         ComboBox translation = grid.Controls.OfType<ComboBox>().Last();
                         translation.SelectedItem = "Deutsch";
                         Assert.Equal("Übersetzungswerkzeug", tool.Text);
+                        Assert.Equal("Netzwerkeinstellungen von SN0002", app.Title);
                         Assert.Equal("Übersetzungswerkzeug", grid.Rows.Cast<DataGridViewRow>().Single(r => ((L.Key)r.Cells[0].Value).MsgId == "Translation Tool").Cells[1].Value);
 
-                        // Clear one German text, save, and find it again as untranslated.
-                        grid.Rows[5].Selected = true;
-                        grid.CurrentCell = grid.Rows[5].Cells[0];
-                        string msgId = Ui.Find<ControlCharRichTextBox>(tool, "textBoxMsgId").Text;
-                        Ui.Find<ControlCharRichTextBox>(tool, "textBoxTranslation").Text = "";
+                        // Clear two German texts, save, count them and find one again as untranslated.
+                        ControlCharRichTextBox translationBox = Ui.Find<ControlCharRichTextBox>(tool, "textBoxTranslation");
+                        ToolStripItem counter = Ui.Find<StatusStrip>(tool, "statusStrip").Items["toolStripStatusLabelUntranslatedStringsValue"];
+                        string msgId = null;
+                        foreach (int row in new[] { 0, 5 })
+                        {
+                            grid.Rows[row].Selected = true;
+                            grid.CurrentCell = grid.Rows[row].Cells[0];
+                            msgId = Ui.Find<ControlCharRichTextBox>(tool, "textBoxMsgId").Text;
+                            translationBox.Text = "";
+                        }
                         ToolStrip toolStrip = Ui.Find<ToolStrip>(tool, "toolStrip");
                         toolStrip.Items["toolStripButtonSave"].PerformClick();
                         Assert.Contains("msgid \"" + msgId + "\"\nmsgstr \"\"", File.ReadAllText(Path.Combine(UserCatalogs, "de.po")).Replace("\r\n", "\n"));
+                        Assert.Equal("2/" + grid.Rows.Count, counter.Text);
 
                         grid.Rows[0].Selected = true;
                         grid.CurrentCell = grid.Rows[0].Cells[0];
                         toolStrip.Items["toolStripButtonNext"].PerformClick();
                         Assert.Equal(5, grid.CurrentRow.Index);
-
-                        toolStrip.Items["toolStripButtonControlChars"].PerformClick();
-                        Assert.True(Ui.Find<ControlCharRichTextBox>(tool, "textBoxTranslation").ShowControlChars);
 
                         toolStrip.Items["toolStripButtonEMail"].PerformClick();
                         string message = Directory.GetDirectories(outbox).Single();
@@ -97,6 +105,20 @@ namespace com.priroza.udpconfigc.Tests
                         {
                             Assert.Equal(new[] { "/de.po" }, zip.GetParts().Select(p => p.Uri.ToString()));
                         }
+
+                        // Control characters shown: a click and typing keep the marks in place.
+                        toolStrip.Items["toolStripButtonControlChars"].PerformClick();
+                        Assert.True(translationBox.ShowControlChars);
+                        translationBox.SelectedText = "a b\nc";
+                        translationBox.SelectionStart = 2;
+                        Assert.Equal(3, translationBox.SelectionStart);
+                        Assert.Equal(new[] { "a·\u200Bb¶", "c" }, translationBox.Lines);
+                        Assert.Equal("a b\nc", translationBox.Text);
+
+                        // English has no msgstr of its own: every row counts.
+                        translation.SelectedItem = "English";
+                        Assert.Equal(grid.Rows.Count + "/" + grid.Rows.Count, counter.Text);
+                        Ui.AnswerMessageBox("Yes");
                         tool.Close();
                     }
                 }

@@ -25,6 +25,18 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			view = null;
 		}
 
+		/// <summary>
+		/// The view has reset the heading to the program's name: the current page's title goes
+		/// back in the new language.
+		/// </summary>
+		public override void LocalizationChanged()
+		{
+			if (view != null && currentConfigPresenter != null)
+			{
+				view.ConfigTitle = currentConfigPresenter.Title;
+			}
+		}
+
 		public bool ItemDeselected(IConfigItem item)
 		{
 			bool cancelRequest = false;

@@ -278,6 +278,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             int rowIndex = GetSelectedRowIndex();
             UpdateTextBoxesFromSelectedRow(rowIndex);
             UpdatePreviosNextButtonStates(rowIndex);
+            UpdateStatusCounters();
 
             // Choosing a translation language also switches the program's own language to it.
             L.SetLanguage(L.StringToLang(comboBoxHeaderTranslation.Text));
@@ -593,12 +594,11 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
 
         private int CountUntranslatedStrings() {
             int count = 0;
-            int from = 0;
-            while (from >= 0 && from < this.dataGridViewTranslations.Rows.Count) {
+            // The search starts one row past from, so -1 makes it check row 0 too.
+            int from = FindNextUntranslatedRow(-1, true);
+            while (from >= 0) {
+                count++;
                 from = FindNextUntranslatedRow(from, true);
-                if (from > 0) {
-                    count++;
-                }
             }
 
             return count;
