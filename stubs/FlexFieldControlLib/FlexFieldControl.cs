@@ -122,6 +122,9 @@ namespace FlexFieldControlLib
         {
             get
             {
+                // With every field empty there is no text, not just the separators.
+                if (fields.TrueForAll(field => field.Text.Length == 0))
+                    return string.Empty;
                 StringBuilder text = new StringBuilder(separators.Count > 0 ? separators[0] : string.Empty);
                 for (int i = 0; i < fields.Count; i++)
                     text.Append(fields[i].Text).Append(separators[i + 1]);

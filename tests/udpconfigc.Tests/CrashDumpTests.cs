@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using com.priroza.udpconfigc.UI.Presenter;
+using com.priroza.udpconfigc.UI.View.WinForms;
 using Xunit;
 
 namespace com.priroza.udpconfigc.Tests
@@ -45,6 +47,26 @@ namespace com.priroza.udpconfigc.Tests
                 string message = Directory.GetDirectories(outbox).Single();
                 Assert.Contains("To: support@vendor-support.example", File.ReadAllText(Path.Combine(message, "message.txt")));
                 Assert.Equal(File.ReadAllText(dump), File.ReadAllText(Path.Combine(message, "udpconfcCrashDump.txt")));
+            });
+        }
+
+        /// <summary>
+        /// At exit the finalizers of the open pages run: they leave the controls alone, so no
+        /// exception of theirs reaches the crash handler and overwrites the dump.
+        /// </summary>
+        [Fact]
+        public void Exit_FinalizedPagesLeaveTheirControlsAlone()
+        {
+            Ui.Devices();
+            Ui.Run(delegate
+            {
+                using (App app = new App("127.0.0.7"))
+                {
+                    ConfigPresenter presenter = (ConfigPresenter)new PresenterFactory(app.Views).CreateConfigPresenter((IConfigItem)app.Row("127.0.0.7").Tag);
+                    presenter.Activate();
+                    typeof(ConfigPresenter).GetMethod("Dispose", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(presenter, new object[] { false });
+                    Assert.NotNull(app.Page<HostConfigView>());
+                }
             });
         }
     }

@@ -28,6 +28,10 @@ namespace com.priroza.udpconfigc.Tests
                 list.ButtonAdd.PerformClick();
                 editor.Text = "127.0.0.55";
                 Ui.Press(editor.Controls.OfType<TextBox>().First(), Keys.Escape);
+                list.ButtonAdd.PerformClick();
+                editor.Text = "";
+                Ui.Press(editor.Controls.OfType<TextBox>().First(), Keys.Enter);
+                Assert.Equal(2, list.Items.Count);
                 Assert.Equal(new[] { "127.0.0.53", "127.0.0.54" }, dns.Servers.Select(s => s.ToString()));
 
                 list.Items[0].Selected = true;

@@ -136,8 +136,9 @@ namespace com.priroza.udpconfigc.UI.Presenter
             if (!disposed)
             {
                 // The disposed flag makes repeat calls no-ops, so Remove runs at most once through
-                // this path.
-                Remove();
+                // this path. The finalizer leaves the page alone: its controls belong to the UI
+                // thread.
+                if (disposing) Remove();
                 disposed = true;
             }
         }
