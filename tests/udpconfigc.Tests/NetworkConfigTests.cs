@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using com.priroza.udpconfigc.UI.Presenter;
 using com.priroza.udpconfigc.UI.View.WinForms;
@@ -35,8 +36,33 @@ namespace com.priroza.udpconfigc.Tests
             Ui.Answer(form => form.Name == "PasswordDialog", form =>
             {
                 Ui.Find<TextBox>(form, "textBoxPassword").Text = password;
-                Ui.Find<Button>(form, "buttonOk").PerformClick();
+                PressEnter(form);
             });
+        }
+
+        /// <summary>
+        /// Types the password as keys do, over the selection of the focused control, and presses
+        /// Enter; a dialog that is not ready for it is cancelled.
+        /// </summary>
+        static void TypePassword(string password)
+        {
+            Ui.Answer(form => form.Name == "PasswordDialog", form =>
+            {
+                TextBox box = form.ActiveControl as TextBox;
+                if (box == null || box.SelectedText != box.Text)
+                {
+                    form.CancelButton.PerformClick();
+                    return;
+                }
+                box.SelectedText = password;
+                PressEnter(form);
+            });
+        }
+
+        /// <summary>Enter, as the dialog takes it.</summary>
+        static void PressEnter(Form form)
+        {
+            typeof(Form).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Keys.Enter });
         }
 
         /// <summary>Records that the password dialog opened, and cancels it.</summary>
@@ -73,8 +99,11 @@ namespace com.priroza.udpconfigc.Tests
                     Ui.WaitFor(() => !page.Processing && !page.Invalid, "the settings read again");
                     Assert.True(Ui.Find<Control>(page, "ipAddressControlAddress").Enabled);
 
+                    // The dialog comes back after a wrong password, ready for the right one.
                     AppTests.Type(page, "ipAddressControlAddress", "240");
-                    AnswerPassword("secret");
+                    AnswerPassword("wrong");
+                    Ui.AnswerMessageBox("OK", texts);
+                    TypePassword("secret");
                     change.PerformClick();
                     Ui.WaitFor(() => File.ReadAllText(devices).Contains("SN0002 eth0 240.0.0.2 255.0.0.0"), "the device to take the address");
                     Ui.WaitFor(() => !page.Processing && !page.Invalid, "the settings read back");
@@ -86,7 +115,7 @@ namespace com.priroza.udpconfigc.Tests
                     AppTests.Type(page, "ipAddressControlAddress", "241");
                     change.PerformClick();
                     Ui.WaitFor(() => File.ReadAllText(devices).Contains("SN0002 eth0 241.0.0.2 255.0.0.0"), "the second change");
-                    Assert.Equal(new[] { "The password is not correct." }, texts);
+                    Assert.Equal(new[] { "The password is not correct.", "The password is not correct." }, texts);
                     Assert.Equal(new[] { "PasswordDialog" }, asked);
                 }
             });

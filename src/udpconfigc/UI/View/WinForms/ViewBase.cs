@@ -116,6 +116,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
                     }
                     ShowMessageBox(L.sOf("Error"), L.sOf("The password is not correct."), MessageBoxIconType.Error, MessageBoxAnswer.Ok, MessageBoxAnswer.Ok);
                     textBoxPassword.SelectAll();
+                    dialog.ActiveControl = textBoxPassword;
                 }
                 return String.Empty;
             }
