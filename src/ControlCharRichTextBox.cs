@@ -103,7 +103,7 @@ namespace com.priroza {
 		/// </summary>
 		private int FixCursorPositionInMultiCharSequence(string text, int lastPos, int pos, string s1, string s2) {
 			if (text != null && pos >= s1.Length && text.Substring(pos - s1.Length, s1.Length) == s1 &&
-				(pos < (text.Length - s2.Length) && text.Substring(pos, s2.Length) == s2)) {
+				(pos <= (text.Length - s2.Length) && text.Substring(pos, s2.Length) == s2)) {
 				// skip the original sequence, opposite directions.
 				if (pos >= s1.Length && pos == lastPos - s2.Length) {
 					pos -= s1.Length;

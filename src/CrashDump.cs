@@ -148,29 +148,31 @@ namespace com.priroza {
       // Every failure while writing is swallowed so that the crash handler never raises a second
       // exception. The dump may then be partial.
       try {
-        StreamWriter w = File.CreateText( fileName );
+        // The writer is closed even when a section throws, so the dump keeps what was written.
+        using ( StreamWriter w = File.CreateText( fileName ) ) {
 
-        // time stamp
-        // -------------------------------
-        w.WriteLine( "crash dump at " + Environment.MachineName + " from " + DateTime.Now.ToString() );
+          // time stamp
+          // -------------------------------
+          w.WriteLine( "crash dump at " + Environment.MachineName + " from " + DateTime.Now.ToString() );
 
-        // exception
-        // -------------------------------
-        w.WriteLine( "-------------------- exception ------------------------------" );
-        dumpException( w, e );
+          // exception
+          // -------------------------------
+          w.WriteLine( "-------------------- exception ------------------------------" );
+          dumpException( w, e );
 
-        w.WriteLine();
-        w.WriteLine( "-------------------- isolated storage -----------------------" );
-        // Files at the isolated storage root are written first, then each subdirectory in
-        // depth-first order.
-        backupIsolatedStorage( w, isoStore );
+          w.WriteLine();
+          w.WriteLine( "-------------------- isolated storage -----------------------" );
+          // Files at the isolated storage root are written first, then each subdirectory in
+          // depth-first order.
+          backupIsolatedStorage( w, isoStore );
 
-        w.WriteLine( "-------------------- configuration  -------------------------" );
-        backupConfiguration( w, configFile );
+          w.WriteLine( "-------------------- configuration  -------------------------" );
+          backupConfiguration( w, configFile );
 
-        w.WriteLine( "-------------------- end ------------------------------------" );
+          w.WriteLine( "-------------------- end ------------------------------------" );
 
-        w.Close();
+          w.Close();
+        }
       } catch {
       }
     }
@@ -181,8 +183,9 @@ namespace com.priroza {
           // A file that cannot be opened is skipped, and the rest are still dumped.
           foreach ( string f in isoStore.GetFileNames( "*" ) ) {
             try {
-              IsolatedStorageFileStream s = new IsolatedStorageFileStream( f, FileMode.Open, isoStore );
-              dumpFile( stream, s, f );
+              using ( IsolatedStorageFileStream s = new IsolatedStorageFileStream( f, FileMode.Open, isoStore ) ) {
+                dumpFile( stream, s, f );
+              }
             } catch { }
           }
 
@@ -199,8 +202,9 @@ namespace com.priroza {
       if ( configFile != null ) {
 
         try {
-          FileStream stat = new FileStream( configFile, FileMode.Open, FileAccess.Read );
-          dumpFile( stream, stat, configFile );
+          using ( FileStream stat = new FileStream( configFile, FileMode.Open, FileAccess.Read ) ) {
+            dumpFile( stream, stat, configFile );
+          }
 
         } catch ( Exception exc ) {
 
@@ -223,9 +227,9 @@ namespace com.priroza {
         string moreroot;
 
         if ( root == Path.DirectorySeparatorChar.ToString() ) {
-          // For example, root "\" with d "logs" gives "\logs", and a nested d "old" then gives
-          // "\logs\old".
-          moreroot = root + d;
+          // Paths stay relative to the store: for example, d "logs" gives "logs", and a nested d
+          // "old" then gives "logs\old".
+          moreroot = d;
         } else {
           moreroot = root + Path.DirectorySeparatorChar + d;
         }
@@ -234,8 +238,9 @@ namespace com.priroza {
         // -------------------------------
         foreach ( string f in isoStore.GetFileNames( moreroot + Path.DirectorySeparatorChar + "*.*" ) ) {
           try {
-            IsolatedStorageFileStream s = new IsolatedStorageFileStream( f, FileMode.Open, isoStore );
-            dumpFile( stream, s, moreroot + Path.DirectorySeparatorChar + f );
+            using ( IsolatedStorageFileStream s = new IsolatedStorageFileStream( moreroot + Path.DirectorySeparatorChar + f, FileMode.Open, isoStore ) ) {
+              dumpFile( stream, s, moreroot + Path.DirectorySeparatorChar + f );
+            }
           } catch { }
         }
 

@@ -15,9 +15,9 @@ namespace com.priroza {
 		private void resizeLabel() {
 			needsRecompute = true;
 			try {
-				// Parent may be null before the label is placed; the empty catch leaves the height
-				// unchanged then.
-				Height = GetPreferredSize(Parent.ClientSize).Height;
+				// Measured at the label's own width, the one it paints at; a width of 0 falls back
+				// to the parent's. The empty catch leaves the height unchanged when measuring fails.
+				Height = GetPreferredSize(new Size(Width, 0)).Height;
 			} catch {
 			}
 		}

@@ -4,6 +4,7 @@ namespace com.priroza.udpconfigc
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;
+    using System.Linq;
 
     public class ConfigItemCollection : ObservableCollection<IConfigItem>, IConfigItemCollection
     {
@@ -16,11 +17,12 @@ namespace com.priroza.udpconfigc
 
         /// <summary>
         /// Parents are set and discovery started before base raises CollectionChanged, so listeners
-        /// see fully attached items. Removed items stop discovery before losing their parent.
+        /// see fully attached items. Removed items stop discovery before losing their parent. A
+        /// moved item stays in the collection as it is.
         /// </summary>
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            if (e.NewItems != null)
+            if (e.NewItems != null && e.Action != NotifyCollectionChangedAction.Move)
             {
                 foreach (object newItem in e.NewItems)
                 {
@@ -33,7 +35,7 @@ namespace com.priroza.udpconfigc
                 }
             }
 
-            if (e.OldItems != null)
+            if (e.OldItems != null && e.Action != NotifyCollectionChangedAction.Move)
             {
                 foreach (object oldItem in e.OldItems)
                 {
@@ -47,6 +49,20 @@ namespace com.priroza.udpconfigc
             }
 
             base.OnCollectionChanged(e);
+        }
+
+        /// <summary>
+        /// Clear raises a Reset that carries no old items, so the items are detached here first.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (var item in Items.OfType<ConfigItem>())
+            {
+                item.StopSubItemDiscovery();
+                item.ParentItem = null;
+            }
+
+            base.ClearItems();
         }
 
         /// <summary>

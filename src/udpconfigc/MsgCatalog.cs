@@ -4,6 +4,7 @@ namespace com.priroza.udpconfigc
 	using System.Collections.Generic;
 	using System.IO;
 	using System.Text;
+	using System.Text.RegularExpressions;
 	using System.Windows.Forms;
 
 	/// <summary>
@@ -662,32 +663,42 @@ namespace com.priroza.udpconfigc
 
 				// Skip escaped quote characters to find the closing quote.
 				int closeQuote = line.IndexOf('"', openQuote + 1);
-				// A quote preceded by a backslash counts as escaped. closeQuote - 1 is never below
-				// openQuote, so the index stays in range.
-				while (closeQuote >= 0 && line[closeQuote - 1] == '\\')
+				while (closeQuote >= 0 && IsEscaped(line, closeQuote))
 				{
 					closeQuote = line.IndexOf('"', closeQuote + 1);
 				}
 
 				// Test for EOL or an unterminated string.
-				if (closeQuote < 0 || line[closeQuote - 1] == '\\')
+				if (closeQuote < 0 || IsEscaped(line, closeQuote))
 				{
 					// An unterminated segment ends decoding and keeps what was decoded so far.
 					break;
 				}
 
-				// Reverse any escaped control characters.
-				text.Append(line.Substring(openQuote + 1, closeQuote - (openQuote + 1)).
-					Replace("\\\"", "\"").
-					Replace("\\n", "\n").
-					Replace("\\t", "\t").
-					Replace("\\\\", "\\"));
+				// Reverse any escaped control characters in one pass, so that an escaped backslash
+				// followed by n stays a backslash and an n.
+				text.Append(Regex.Replace(line.Substring(openQuote + 1, closeQuote - (openQuote + 1)), @"\\([\\""nt])",
+					m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value));
 
 				// Advance parsing location.
 				offset = closeQuote + 1;
 			}
 
 			return text.ToString();
+		}
+
+		/// <summary>
+		/// A quote is escaped when an odd number of backslashes stand before it; an even number
+		/// are escaped backslashes themselves. The opening quote ends the run of backslashes.
+		/// </summary>
+		private static bool IsEscaped(string line, int index)
+		{
+			int backslashes = 0;
+			while (line[index - backslashes - 1] == '\\')
+			{
+				backslashes++;
+			}
+			return (backslashes % 2) == 1;
 		}
 
 		/// <summary>

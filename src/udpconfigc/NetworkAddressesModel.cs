@@ -91,10 +91,8 @@ namespace com.priroza.udpconfigc
             int hashCode = 13;
             foreach (NetworkAddressParams networkAddress in networkAddresses)
             {
-                // This hash depends on the order of the entries, while Equals does not; two models
-                // with the same entries in a different order may compare equal yet hash
-                // differently.
-                hashCode =  hashCode * 7 + networkAddress.GetHashCode();
+                // A sum does not depend on the order of the entries, just as Equals does not.
+                hashCode += networkAddress.GetHashCode();
             }
 
             return hashCode;

@@ -337,9 +337,8 @@ namespace com.priroza.udpconfigc
                             compareHostAddresses(hostConfigItem.HostAddress, hostAddress) ||
                             !string.IsNullOrEmpty(hostNameOrSerial) && hostConfigItem.HostNameOrSerial == hostNameOrSerial)
                         {
-                            // This also overwrites a known name or serial with null when the
-                            // caller passes none, as manual adds do.
-                            hostConfigItem.HostNameOrSerial = hostNameOrSerial;   // no effect if equal
+                            // The caller sets a new name or serial, so that the change is
+                            // announced, and keeps the known one when it passes none.
                             return hostConfigItem;
                         }
                     }
@@ -423,8 +422,7 @@ namespace com.priroza.udpconfigc
                     OnSubItemCollectionChanged(null, null);
             }
 
-            // A null name or serial never clears the stored one here, but FindHostConfigItem may
-            // already have cleared it.
+            // A null name or serial never clears the stored one.
             if (hostNameOrSerial != null && hostConfigItem.HostNameOrSerial != hostNameOrSerial)
             {
                 hostConfigItem.HostNameOrSerial = hostNameOrSerial;

@@ -87,11 +87,13 @@ namespace com.priroza.udpconfigc.Tests
         [Fact]
         public void AddHost_EnterAddsIt_EscapeAndEmptyAddNothing()
         {
-            Ui.Devices();
+            Ui.Devices(Device2);
             Ui.Run(delegate
             {
                 using (App app = new App())
                 {
+                    Ui.WaitFor(() => app.Row("SN0002 (127.0.0.2)") != null, "the scanned device");
+                    HostConfigItem device = (HostConfigItem)app.Row("SN0002 (127.0.0.2)").Tag;
                     TextBox edit = Ui.Find<TextBox>(app.Form, "textBoxEdit");
                     foreach (Keys key in new[] { Keys.Escape, Keys.Enter })
                     {
@@ -101,13 +103,19 @@ namespace com.priroza.udpconfigc.Tests
                         Ui.Press(edit, key);
                         Assert.False(edit.Visible);
                     }
-                    app.List.ButtonAdd.PerformClick();
-                    edit.Text = "127.0.0.7";
-                    Ui.Press(edit, Keys.Enter);
+                    foreach (string host in new[] { "127.0.0.7", "127.0.0.2" })
+                    {
+                        app.List.ButtonAdd.PerformClick();
+                        edit.Text = host;
+                        Ui.Press(edit, Keys.Enter);
+                    }
                     Ui.WaitFor(() => app.Row("127.0.0.7") != null, "the new host");
 
-                    Assert.Equal(new[] { "127.0.0.7", "localhost" }, app.List.Items.Cast<ListViewItem>().Where(i => i.IndentCount == 0).Select(i => i.Text).OrderBy(t => t));
+                    // The address of a scanned device keeps its serial.
+                    Assert.Equal("SN0002", device.HostNameOrSerial);
+                    Assert.Equal(new[] { "127.0.0.7", "localhost", "SN0002 (127.0.0.2)" }, app.List.Items.Cast<ListViewItem>().Where(i => i.IndentCount == 0).Select(i => i.Text).OrderBy(t => t));
                     Assert.Contains("127.0.0.7", File.ReadAllText(Ui.HostsFile));
+                    Assert.Contains("127.0.0.2", File.ReadAllText(Ui.HostsFile));
                     Assert.DoesNotContain("127.0.0.8", File.ReadAllText(Ui.HostsFile));
                 }
             });

@@ -56,6 +56,11 @@ namespace com.priroza.udpconfigc.Tests
                             Ui.WaitFor(() => File.Exists(started) && File.ReadAllLines(started).Length == 2, "the tools to start");
                             Ui.Pump(500);
                             Assert.Equal(new[] { "callBrowser.exe 127.0.0.5 20001", "confTool.exe 127.0.0.5 20000" }, File.ReadAllLines(started).OrderBy(l => l));
+
+                            // A service that stops after the page is gone has no button to update.
+                            CallRecordingConfigItem item = (CallRecordingConfigItem)app.SubRow("127.0.0.5", ConfigItemType.CallRecording).Tag;
+                            page.Dispose();
+                            item.SetServiceStatus(CallRecordingConfigItem.ServiceNames.RecordingService, false);
                         }
                     });
                 }

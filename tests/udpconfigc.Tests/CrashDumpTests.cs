@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using com.priroza.udpconfigc.UI.Presenter;
@@ -32,6 +33,14 @@ namespace com.priroza.udpconfigc.Tests
             typeof(VersionInfo).GetField("assembly", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, typeof(CrashDump).Assembly);
             string dump = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "udpconfcCrashDump.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(dump));
+            // The program's isolated storage, with a file in a folder of its own.
+            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
+            store.CreateDirectory("logs");
+            using (StreamWriter log = new StreamWriter(new IsolatedStorageFileStream(Path.Combine("logs", "session.log"), FileMode.Create, store)))
+            {
+                log.Write("the log of this test");
+            }
+            typeof(CrashDump).GetField("isoStore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, store);
 
             Ui.Run(delegate
             {
@@ -42,6 +51,7 @@ namespace com.priroza.udpconfigc.Tests
                 Invoke("showExceptionDialog");
 
                 Assert.Contains("the crash of this test", File.ReadAllText(dump));
+                Assert.Contains("the log of this test", File.ReadAllText(dump));
                 Assert.StartsWith("Sorry, the application udpconfc Appliance Finder has stopped unexpectedly.", texts[0]);
                 Assert.Equal("Crash dump successfully submitted to support@vendor-support.example.", texts[1]);
                 string message = Directory.GetDirectories(outbox).Single();

@@ -88,10 +88,23 @@ namespace com.priroza.udpconfigc.Tests
                             msgId = Ui.Find<ControlCharRichTextBox>(tool, "textBoxMsgId").Text;
                             translationBox.Text = "";
                         }
+                        // A path with backslashes is read back as it was written.
+                        grid.Rows[1].Selected = true;
+                        grid.CurrentCell = grid.Rows[1].Cells[0];
+                        translationBox.Text = @"C:\new\";
+
+                        // A file that cannot be written keeps the edits for the next save.
                         ToolStrip toolStrip = Ui.Find<ToolStrip>(tool, "toolStrip");
+                        Directory.CreateDirectory(Path.Combine(UserCatalogs, "de.po.new"));
+                        Ui.AnswerMessageBox("Ignore");
+                        toolStrip.Items["toolStripButtonSave"].PerformClick();
+                        Assert.True(toolStrip.Items["toolStripButtonSave"].Enabled);
+                        Directory.Delete(Path.Combine(UserCatalogs, "de.po.new"));
+
                         toolStrip.Items["toolStripButtonSave"].PerformClick();
                         Assert.Contains("msgid \"" + msgId + "\"\nmsgstr \"\"", File.ReadAllText(Path.Combine(UserCatalogs, "de.po")).Replace("\r\n", "\n"));
                         Assert.Equal("2/" + grid.Rows.Count, counter.Text);
+                        Assert.Equal(@"C:\new\", grid.Rows[1].Cells[1].Value);
 
                         grid.Rows[0].Selected = true;
                         grid.CurrentCell = grid.Rows[0].Cells[0];
@@ -114,6 +127,11 @@ namespace com.priroza.udpconfigc.Tests
                         Assert.Equal(3, translationBox.SelectionStart);
                         Assert.Equal(new[] { "a·\u200Bb¶", "c" }, translationBox.Lines);
                         Assert.Equal("a b\nc", translationBox.Text);
+                        // Nor does the cursor stop inside the mark of a final newline.
+                        translationBox.Text = "a b\n";
+                        translationBox.SelectionStart = 0;
+                        translationBox.SelectionStart = 5;
+                        Assert.Equal(6, translationBox.SelectionStart);
 
                         // English has no msgstr of its own: every row counts.
                         translation.SelectedItem = "English";

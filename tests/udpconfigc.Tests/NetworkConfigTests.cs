@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -151,6 +152,56 @@ namespace com.priroza.udpconfigc.Tests
             });
         }
 
+        /// <summary>
+        /// A device in the tree that is gone when its settings are saved: the scan that the save
+        /// stopped goes on.
+        /// </summary>
+        [Fact]
+        public void TemporaryChange_AFailedSaveLetsTheScanGoOn()
+        {
+            string devices = Ui.Devices(Device);
+            Ui.Run(delegate
+            {
+                using (App app = new App())
+                {
+                    Ui.WaitFor(() => app.SubRow("SN0002 (127.0.0.2)", ConfigItemType.NetworkSettings) != null, "the scanned device");
+                    app.SubRow("SN0002 (127.0.0.2)", ConfigItemType.NetworkSettings).Selected = true;
+                    NetworkConfigView page = null;
+                    Ui.WaitFor(() => (page = app.Page<NetworkConfigView>()) != null && !page.Invalid, "the settings");
+                    AnswerPassword("secret");
+                    ((NetworkConfigPresenter)page.Presenter).UnlockClicked();
+
+                    File.WriteAllText(devices, "");
+                    List<string> texts = new List<string>();
+                    Ui.AnswerMessageBox("OK", texts);
+                    AppTests.Type(page, "ipAddressControlAddress", "240");
+                    Ui.Find<Button>(page, "buttonChange").PerformClick();
+                    Ui.WaitFor(() => texts.Count == 1, "the save to fail");
+                    Assert.Equal("Could not save network settings to device SN0002 (unknown device SN0002).", texts[0]);
+
+                    File.WriteAllLines(devices, new[] { "SN0003 eth0 127.0.0.3 255.0.0.0 127.0.0.1 secret" });
+                    Ui.WaitFor(() => app.Row("SN0003 (127.0.0.3)") != null, "the next scan");
+                }
+            });
+        }
+
+        /// <summary>The status label of the page wraps its text at its own width.</summary>
+        [Fact]
+        public void StatusLabel_TakesTheHeightOfItsTextAtItsOwnWidth()
+        {
+            Ui.Run(delegate
+            {
+                Form form = new Form();
+                form.ClientSize = new Size(400, 300);
+                GrowLabel label = new GrowLabel();
+                label.Width = 100;
+                form.Controls.Add(label);
+                form.Show();
+                label.Text = "The device answers on network requests, but no web service is running on the device.";
+                Assert.Equal(TextRenderer.MeasureText(label.Text, label.Font, new Size(100, int.MaxValue), TextFormatFlags.WordBreak).Height, label.Height);
+            });
+        }
+
         [Fact]
         public void Password_IsForgottenWhenIdleAndThePageLocks()
         {
@@ -188,9 +239,14 @@ namespace com.priroza.udpconfigc.Tests
                 using (App app = new App())
                 {
                     NetworkConfigPresenter presenter;
-                    Open(app, new NetworkConfigItem("SN0002", new AgingPassword()), out presenter);
+                    NetworkConfigItem item = new NetworkConfigItem("SN0002", new AgingPassword());
+                    NetworkConfigView page = Open(app, item, out presenter);
                     // Mono cannot open a URL through Process.Start: the path reaches it and stops there.
                     Assert.Throws<Win32Exception>(() => presenter.LaunchBrowserClicked());
+
+                    // A state that changes after the page is gone has no page to update.
+                    page.Dispose();
+                    item.OperationState = ConfigItemOperationState.Operational;
                 }
             });
         }

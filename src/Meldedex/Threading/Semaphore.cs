@@ -91,6 +91,8 @@ namespace Meldedex.Threading
             {
                 // The lock keeps this assignment from interleaving with a P or V in progress.
                 _count = count;
+                // The new count may free blocked waiters; each rechecks it in P.
+                Monitor.PulseAll(this);
             }
         }
 

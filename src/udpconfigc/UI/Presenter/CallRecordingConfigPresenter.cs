@@ -25,6 +25,8 @@ namespace com.priroza.udpconfigc.UI.Presenter
 
 		public override void ViewDisposed()
 		{
+			// Without a view there is no button left to update.
+			configItem.ServiceStatusChanged -= CallRecordingConfigItem_ServiceStatusChanged;
 			view = null;
 			base.ViewDisposed();
 		}

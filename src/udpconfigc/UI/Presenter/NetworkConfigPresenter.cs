@@ -68,6 +68,9 @@ namespace com.priroza.udpconfigc.UI.Presenter
 
 		public override void ViewDisposed()
 		{
+			// Without a view there is nothing left to update on a state change.
+			this.networkConfigItem.OperationStateChanged -= new OperationStateChangedEventHandler( NetworkConfigItem_OperationStateChanged );
+			if ( this.hostConfig != null ) this.hostConfig.OperationStateChanged -= new OperationStateChangedEventHandler( HostConfigItem_OperationStateChanged );
 			this.view = null;
 			base.ViewDisposed();
 		}
@@ -272,16 +275,19 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			}
 			RootConfigItem rootItem = ConfigItem.RootItem as RootConfigItem;
 			// Discovery is stopped while saving, since the device's address may change. The load
-			// that follows a successful save restarts it.
+			// that follows a successful save restarts it, and so does a failed save.
 			if ( rootItem != null ) rootItem.StopSubItemDiscovery();
 			udpConfService.BeginSetConfigParams( Serial, Password, configModel, SaveConfigCompleted, true );
 		}
 		private void SaveConfigCompleted( INetworkAddressesModel configModel, Boolean isFinalResult, Exception exception )
 		{
 			if ( this.view != null ) this.view.Processing = false;
+			// A failed save has no load to follow it, so discovery restarts here.
+			RootConfigItem rootItem = ConfigItem.RootItem as RootConfigItem;
 
 			if (( exception != null )&&( String.IsNullOrEmpty( exception.Message ) == false ))
 			{
+				if ( rootItem != null ) rootItem.StartSubItemDiscovery();
 				if ( this.view != null )
 				{
 					this.view.ShowMessageBox( L.sOf( "Error" ),
@@ -293,6 +299,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			}
 			else if ( configModel == null )
 			{
+				if ( rootItem != null ) rootItem.StartSubItemDiscovery();
 				if ( this.view != null )
 				{
 					this.view.ShowMessageBox( L.sOf( "Error" ),

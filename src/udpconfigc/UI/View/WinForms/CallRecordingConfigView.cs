@@ -67,19 +67,15 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             }
         }
 
-        /// <summary>
-        /// In spite of its name, this property switches the button's Enabled state, not its
-        /// visibility.
-        /// </summary>
         public bool DownloadClientInstallerVisible
         {
             get
             {
-                return buttonDownloadClientInstaller.Enabled;
+                return buttonDownloadClientInstaller.Visible;
             }
             set
             {
-                buttonDownloadClientInstaller.Enabled = value;
+                buttonDownloadClientInstaller.Visible = value;
             }
         }
 

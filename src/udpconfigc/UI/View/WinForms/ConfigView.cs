@@ -146,9 +146,9 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
 
                 Control.ControlCollection parentControls = parent.Controls;
 
-                // Removing from the collection while enumerating it can skip the item that follows
-                // a removed one.
-                foreach (Control control in parentControls)
+                // A copy is enumerated, since removing from the collection while enumerating it
+                // could skip the item that follows a removed one.
+                foreach (Control control in parentControls.Cast<Control>().ToArray())
                 {
                     if (control == this || control == progressControl)
                     {
@@ -173,7 +173,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                 {
                     invalid = value;
                     // Locking respects the non-lockable controls here, but the Processing setter
-                    // does not, so while processing the lock buttons are disabled as well.
+                    // does not while processing, so the lock buttons are disabled then as well.
                     SetControlsLockedState(true);
                 }
             }
@@ -210,7 +210,9 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                 if (processing != value)
                 {
                     processing = value;
-                    SetControlsLockedState(false);
+                    // While processing even the lock buttons are locked; once it ends they are
+                    // usable again, however the view stays locked.
+                    SetControlsLockedState(!value);
                     if (value)
                     {
                         ShowProgressDialog();
@@ -379,8 +381,9 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                     // before the first lock.
                     if (!disabledControls.Keys.Contains(control))
                     {
-                        // This handler is added every time a control is saved again after an
-                        // unlock, so one control can collect several subscriptions.
+                        // A control is saved again after each unlock; the handler is taken off
+                        // first, so it keeps a single subscription.
+                        control.EnabledChanged -= Control_EnabledChanged;
                         control.EnabledChanged += Control_EnabledChanged;
                         disabledControls[control] = control.Enabled;
                         control.Enabled = false;

@@ -139,12 +139,15 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                     // Clearing the view for a rebuild must not be passed on to the presenter as
                     // removal of the items.
                     handleListViewItemRemoved = false;
-                    // ClearItems deselects items, and the selection handler then overwrites
-                    // selectedItemId, so the id is saved first and put back afterwards so
-                    // RestoreSelectedItem can find the item again after the rebuild.
+                    // ClearItems deselects items. That deselect is no user's: the selection
+                    // handler leaves it alone, so the presenter is not asked and selectedItemId
+                    // is kept for RestoreSelectedItem to find the item again after the rebuild.
                     string localSelectedItemId = selectedItemId;
+                    bool localHandle = handleSelectedIndexChanged;
+                    handleSelectedIndexChanged = false;
                     listView.ClearItems();
-                    selectedItemId = localSelectedItemId;    // must be done because SelectedIndexChanged event was triggered in between
+                    handleSelectedIndexChanged = localHandle;
+                    selectedItemId = localSelectedItemId;
                     handleListViewItemRemoved = true;
 
                     var subItems = rootItem.SubItems.ToArray();
@@ -363,6 +366,10 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                imageListNodeTypes.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -59,12 +59,19 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                 // Detached so Clear and Add do not fire servers_CollectionChanged, which would
                 // empty the list before it is read.
                 this.servers.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.servers_CollectionChanged);
-                this.servers.Clear();
-                foreach (ListViewItem item in this.listViewServers.Items)
+                try
                 {
-                    this.servers.Add(IPAddress.Parse(item.Text));
+                    this.servers.Clear();
+                    foreach (ListViewItem item in this.listViewServers.Items)
+                    {
+                        this.servers.Add(IPAddress.Parse(item.Text));
+                    }
                 }
-                this.servers.CollectionChanged += new NotifyCollectionChangedEventHandler(this.servers_CollectionChanged);
+                finally
+                {
+                    // Attached again even when an item does not parse.
+                    this.servers.CollectionChanged += new NotifyCollectionChangedEventHandler(this.servers_CollectionChanged);
+                }
 
                 return this.servers;
             }

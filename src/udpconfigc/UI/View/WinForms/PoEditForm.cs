@@ -178,9 +178,11 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
 
         /// <summary>
         /// On error, Retry writes the same file again and Ignore goes on to the next file. Abort
-        /// skips every remaining file; files already written stay written.
+        /// skips every remaining file; files already written stay written. Returns whether every
+        /// file was written.
         /// </summary>
-        private void WriteCatalogs() {
+        private bool WriteCatalogs() {
+            bool written = true;
             foreach (CatalogInfo info in catalogs) {
                 bool retry;
                 bool abort = false;
@@ -199,12 +201,14 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
                                     break;
                                 }
                         }
+                        written &= retry;
                     }
                 } while (retry);
                 if (abort) {
-                    return;
+                    return false;
                 }
             }
+            return written;
         }
 
         private void PopulateDataTableFromCatalogs() {
@@ -443,13 +447,16 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
 
         /// <summary>
         /// The table is copied into the catalogs before writing. Init then reloads from disk, so
-        /// the grid afterwards shows what the files hold.
+        /// the grid afterwards shows what the files hold; after a file that was not written, the
+        /// grid keeps the edits so that they can be saved again.
         /// </summary>
         private void SaveChanges() {
             UpdateCatalogsFromDataTable();
-            WriteCatalogs();
+            bool written = WriteCatalogs();
             L.Reload();
-            Init();
+            if (written) {
+                Init();
+            }
         }
 
         /// <summary>
