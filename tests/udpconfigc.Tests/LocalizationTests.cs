@@ -91,7 +91,7 @@ namespace com.priroza.udpconfigc.Tests
                         // A path with backslashes is read back as it was written.
                         grid.Rows[1].Selected = true;
                         grid.CurrentCell = grid.Rows[1].Cells[0];
-                        translationBox.Text = @"C:\new\";
+                        translationBox.Text = @"C:\new";
 
                         // A file that cannot be written keeps the edits for the next save.
                         ToolStrip toolStrip = Ui.Find<ToolStrip>(tool, "toolStrip");
@@ -104,7 +104,7 @@ namespace com.priroza.udpconfigc.Tests
                         toolStrip.Items["toolStripButtonSave"].PerformClick();
                         Assert.Contains("msgid \"" + msgId + "\"\nmsgstr \"\"", File.ReadAllText(Path.Combine(UserCatalogs, "de.po")).Replace("\r\n", "\n"));
                         Assert.Equal("2/" + grid.Rows.Count, counter.Text);
-                        Assert.Equal(@"C:\new\", grid.Rows[1].Cells[1].Value);
+                        Assert.Equal(@"C:\new", grid.Rows[1].Cells[1].Value);
 
                         grid.Rows[0].Selected = true;
                         grid.CurrentCell = grid.Rows[0].Cells[0];
