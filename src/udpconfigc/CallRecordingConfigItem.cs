@@ -1,4 +1,3 @@
-using com.priroza.udpconfigc.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 namespace com.priroza.udpconfigc
 {
-    using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Collections.Specialized;

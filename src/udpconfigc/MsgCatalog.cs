@@ -5,7 +5,6 @@ namespace com.priroza.udpconfigc
 	using System.IO;
 	using System.Text;
 	using System.Text.RegularExpressions;
-	using System.Windows.Forms;
 
 	/// <summary>
 	/// A collection of localized message strings for use within the application.

@@ -1,5 +1,3 @@
-using FlexFieldControlLib;
-
 namespace com.priroza.udpconfigc
 {
     public class NetworkConfigItem : UdpConfItem

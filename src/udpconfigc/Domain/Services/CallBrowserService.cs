@@ -1,4 +1,3 @@
-using com.priroza.udpconfigc.Domain.Services;
 using System.IO;
 
 namespace com.priroza.udpconfigc.Domain.Services

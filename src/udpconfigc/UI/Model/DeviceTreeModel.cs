@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using System.Xml.Serialization;
 using System.Xml;
 
 namespace com.priroza.udpconfigc.UI.Model

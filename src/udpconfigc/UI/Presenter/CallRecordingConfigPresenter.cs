@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using com.priroza.udpconfigc.Services;
 using com.priroza.udpconfigc.UI.View;
 

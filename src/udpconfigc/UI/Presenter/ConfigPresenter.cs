@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using com.priroza.udpconfigc.UI.View;
 
 namespace com.priroza.udpconfigc.UI.Presenter

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using com.priroza.udpconfigc.UI.Model;
 using com.priroza.udpconfigc.UI.View;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Net;
-
-using com.priroza.udpconfigc.Services;
 using com.priroza.udpconfigc.UI.View;
 
 namespace com.priroza.udpconfigc.UI.Presenter

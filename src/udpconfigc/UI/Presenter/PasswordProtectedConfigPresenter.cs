@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 
 using com.priroza.udpconfigc.UI.View;
-using com.priroza.udpconfigc.Services;
 
 namespace com.priroza.udpconfigc.UI.Presenter
 {

@@ -1,6 +1,4 @@
 using System;
-
-using com.priroza.udpconfigc.Services;
 using com.priroza.udpconfigc.UI.View;
 
 namespace com.priroza.udpconfigc.UI.Presenter

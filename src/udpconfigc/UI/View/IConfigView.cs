@@ -1,5 +1,3 @@
-using com.priroza.udpconfigc.UI.Presenter;
-
 namespace com.priroza.udpconfigc.UI.View {
 	/// <summary>
 	/// The common interface for all config-item views.

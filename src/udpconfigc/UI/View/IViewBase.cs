@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.priroza.udpconfigc.UI.Model;
-using com.priroza.udpconfigc.UI.Presenter;
 
 namespace com.priroza.udpconfigc.UI.View {
 	/// <summary>

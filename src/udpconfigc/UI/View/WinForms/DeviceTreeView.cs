@@ -1,8 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace com.priroza.udpconfigc.UI.View.WinForms

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using com.priroza.udpconfigc.UI.Presenter;
 
 namespace com.priroza.udpconfigc.UI.View.WinForms {

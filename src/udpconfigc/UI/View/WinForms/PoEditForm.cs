@@ -8,10 +8,6 @@ using System.IO.Packaging;
 using System.Linq;
 using System.Windows.Forms;
 
-using System.Collections;
-using System.Resources;
-using Microsoft.Win32;
-
 namespace com.priroza.udpconfigc.UI.View.WinForms {
     public class PoEditForm : BaseForm, ILocalizableComponent {
         private List<CatalogInfo> catalogs = new List<CatalogInfo>();

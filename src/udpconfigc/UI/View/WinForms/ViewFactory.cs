@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using com.priroza.udpconfigc.UI.Presenter;
 
 namespace com.priroza.udpconfigc.UI.View.WinForms {
     /// <summary>
