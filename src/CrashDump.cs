@@ -13,7 +13,7 @@ namespace com.priroza {
    *  dump file containing the relevant application information. the software
    *  automatically integrates the isolated storage and available application
    *  configuration files. this utility also provides a dialog enabling the 
-   *  user to emali the crash dump file via MAPI.
+   *  user to email the crash dump file via MAPI.
    *
    * -----------------------------------------------------------
   */
@@ -43,12 +43,12 @@ namespace com.priroza {
       AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler( UnhandledException );
     }
 
-    private static void HandleException( Exception exceptn ) {
+    private static void HandleException( Exception exception ) {
       Cursor.Current = Cursors.WaitCursor;
 
       // The dump is written before any dialog appears, so the file the dialog names already
       // exists.
-      generate( exceptn, isoStore, configFile );
+      generate( exception, isoStore, configFile );
 
       Cursor.Current = Cursors.Default;
     }
@@ -202,8 +202,8 @@ namespace com.priroza {
       if ( configFile != null ) {
 
         try {
-          using ( FileStream stat = new FileStream( configFile, FileMode.Open, FileAccess.Read ) ) {
-            dumpFile( stream, stat, configFile );
+          using ( FileStream configStream = new FileStream( configFile, FileMode.Open, FileAccess.Read ) ) {
+            dumpFile( stream, configStream, configFile );
           }
 
         } catch ( Exception exc ) {
@@ -250,7 +250,7 @@ namespace com.priroza {
     }
 
     /*
-     * dumst the content of the specified file stream to the specicied stream writer
+     * dumps the content of the specified file stream to the specified stream writer
      */
     private static void dumpFile( StreamWriter stream,
                                   FileStream fileStream,

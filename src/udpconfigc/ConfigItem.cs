@@ -80,7 +80,7 @@ namespace com.priroza.udpconfigc
                 if (operationState != value)
                 {
                     operationState = value;
-                    OnOperationStatedChanged();
+                    OnOperationStateChanged();
                 }
             }
         }
@@ -93,7 +93,7 @@ namespace com.priroza.udpconfigc
             }
         }
 
-        protected void OnOperationStatedChanged()
+        protected void OnOperationStateChanged()
         {
             if (OperationStateChanged != null)
             {
@@ -176,7 +176,7 @@ namespace com.priroza.udpconfigc
 
         void parent_OperationStateChanged(object sender, OperationStateChangedEventArgs e)
         {
-            OnOperationStatedChanged();
+            OnOperationStateChanged();
         }
         
         protected string ParentIdPrefix

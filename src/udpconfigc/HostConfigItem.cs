@@ -146,7 +146,7 @@ namespace com.priroza.udpconfigc
                 { 
                     // Raised even when the host's own OperationState did not change, so views can
                     // refresh their reachability display.
-                    OnOperationStatedChanged(); 
+                    OnOperationStateChanged(); 
                 }
             }
         }
@@ -164,7 +164,7 @@ namespace com.priroza.udpconfigc
 
                 if (changed)
                 {
-                    OnOperationStatedChanged();
+                    OnOperationStateChanged();
                 }
             }
         }

@@ -86,7 +86,7 @@ namespace com.priroza.udpconfigc
 				// side just drops out.
 				MsgCatalog originalCatalog = ReadPoFile(languageCode, Constants.AssemblyFolder);
 
-				// If both catalogs are available, returned whichever is newer.
+				// If both catalogs are available, return whichever is newer.
 				msgCatalog = originalCatalog;
 				// The user copy wins only when the installed copy also loaded and has an older
 				// last-write time. If the installed copy is missing, null is returned even when a
@@ -321,13 +321,13 @@ namespace com.priroza.udpconfigc
 		/// </returns>
 		private static string PatchEditTime(string metaInfo, DateTime editTime)
 		{
-			string patchedMetalInfo = metaInfo;
+			string patchedMetaInfo = metaInfo;
 			if (metaInfo != null && editTime != DateTime.MinValue)
 			{
 				using (StringReader reader = new StringReader(metaInfo))
 				{
 					// Every rebuilt line, the last one included, ends with Environment.NewLine.
-					patchedMetalInfo = string.Empty;
+					patchedMetaInfo = string.Empty;
 					string line;
 					while ((line = reader.ReadLine()) != null)
 					{
@@ -338,11 +338,11 @@ namespace com.priroza.udpconfigc
 							// always written as 00.
 							line = "PO-Revision-Date: " + editTime.ToString("yyyy-MM-dd HH:mmzz00");
 						}
-						patchedMetalInfo += line + Environment.NewLine;
+						patchedMetaInfo += line + Environment.NewLine;
 					}
 				}
 			}
-			return patchedMetalInfo;
+			return patchedMetaInfo;
 		}
 
 		#endregion

@@ -35,8 +35,8 @@ namespace com.priroza.udpconfigc.Services
 
             // Each ip4 entry is an object with itrf, addr, mask and gateway fields; entries for
             // other interfaces are skipped.
-            var ip4Addreses = (System.Collections.IEnumerable)result["ip4"];
-            foreach (IDictionary<string, object> adr in ip4Addreses)
+            var ip4Addresses = (System.Collections.IEnumerable)result["ip4"];
+            foreach (IDictionary<string, object> adr in ip4Addresses)
             {
                 if (adr["itrf"] as string == mainInterface)
                 {

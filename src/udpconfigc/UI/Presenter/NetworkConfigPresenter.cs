@@ -402,7 +402,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			if ( ip.Length != mask.Length ) return false;
 			if ( IsSourceAddressOnly( ip, mask ) == true ) return false;
 			if ( IsBroadcastAddress( ip, mask ) == true ) return false;
-			if ( IsLoopbackAddress( ip ) == true ) return false;	// not really nessessary because ip always should be on the local network anyway
+			if ( IsLoopbackAddress( ip ) == true ) return false;	// not really necessary because ip always should be on the local network anyway
 			return true;
 		}
 		private Boolean CheckConfigModel( NetworkAddressesModel configModel )
@@ -450,7 +450,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 
 		protected override void OnPasswordChanged( Boolean haveValidPassword )
 		{
-			/* do nothin here */
+			/* do nothing here */
 		}
 
 		public void ChangeClicked()

@@ -311,14 +311,14 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
 
         #endregion
 
-        void SetControlsLockedState(bool respectedUnlockableControls)
+        void SetControlsLockedState(bool respectUnlockableControls)
         {
             // Nothing is locked or unlocked until the view has a name.
             if (!string.IsNullOrEmpty(Name))
             {
                 if (invalid || locked || processing)
                 {
-                    RecursiveSetLockedState(this, respectedUnlockableControls);
+                    RecursiveSetLockedState(this, respectUnlockableControls);
                     controlsLocked = true;
                 }
                 else
@@ -348,7 +348,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
         /// </summary>
         bool RecursiveSetLockedState(Control control, bool respectUnlockableControls)
         {
-            int countUnlockableControlDescendent = 0;
+            int countUnlockableControlDescendants = 0;
 
             changingEnabledState++;
             if (respectUnlockableControls && nonLockableControls.Contains(control))
@@ -357,7 +357,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                 {
                     control.Enabled = disabledControls[control];
                 }
-                countUnlockableControlDescendent++;
+                countUnlockableControlDescendants++;
             }
             else
             {
@@ -371,11 +371,11 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
                             {
                                 control.Enabled = disabledControls[control];
                             }
-                            countUnlockableControlDescendent++;
+                            countUnlockableControlDescendants++;
                         }
                     }
                 }
-                if (countUnlockableControlDescendent == 0)
+                if (countUnlockableControlDescendants == 0)
                 {
                     // Saves the state only the first time, so locking twice keeps the state from
                     // before the first lock.
@@ -394,7 +394,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             if (changingEnabledState > 0)
                 changingEnabledState--;
 
-            return countUnlockableControlDescendent > 0;
+            return countUnlockableControlDescendants > 0;
         }
 
 		void Control_EnabledChanged(object sender, EventArgs e)

@@ -63,12 +63,12 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             base.SetSeparatorText(0, string.Empty);
             base.SetSeparatorText(base.FieldCount, string.Empty);
             base.SetRange(0, 255);
-            var ceedKeyEvent = new KeyEventArgs(Keys.OemPeriod);
+            var cedeFocusKeyEvent = new KeyEventArgs(Keys.OemPeriod);
             // Both the main-keyboard period and the numpad decimal key move focus to the next
             // octet.
-            base.AddCedeFocusKey(ceedKeyEvent);
-            ceedKeyEvent = new KeyEventArgs(Keys.Decimal);
-            base.AddCedeFocusKey(ceedKeyEvent);
+            base.AddCedeFocusKey(cedeFocusKeyEvent);
+            cedeFocusKeyEvent = new KeyEventArgs(Keys.Decimal);
+            base.AddCedeFocusKey(cedeFocusKeyEvent);
 
             base.Size = base.MinimumSize;
         }

@@ -268,7 +268,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             this.dataGridViewTranslations.DataSource = translations;
             int rowIndex = GetSelectedRowIndex();
             UpdateTextBoxesFromSelectedRow(rowIndex);
-            UpdatePreviosNextButtonStates(rowIndex);
+            UpdatePreviousNextButtonStates(rowIndex);
         }
 
         private void comboBoxHeaderTranslation_SelectedValueChanged(object sender, EventArgs e) {
@@ -277,7 +277,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             this.dataGridViewTranslations.DataSource = translations;
             int rowIndex = GetSelectedRowIndex();
             UpdateTextBoxesFromSelectedRow(rowIndex);
-            UpdatePreviosNextButtonStates(rowIndex);
+            UpdatePreviousNextButtonStates(rowIndex);
             UpdateStatusCounters();
 
             // Choosing a translation language also switches the program's own language to it.
@@ -313,7 +313,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
             // the previous row.
             activeDataRow = GetDataRowFromViewIndex(rowIndex);
             UpdateTextBoxesFromSelectedRow(rowIndex);
-            UpdatePreviosNextButtonStates(rowIndex);
+            UpdatePreviousNextButtonStates(rowIndex);
         }
 
         private int GetSelectedRowIndex() {
@@ -357,7 +357,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
         /// <summary>
         /// A missing selection is treated as row 0.
         /// </summary>
-        private void UpdatePreviosNextButtonStates(int rowIndex) {
+        private void UpdatePreviousNextButtonStates(int rowIndex) {
             if (rowIndex < 0) {
                 rowIndex = 0;
             }
