@@ -943,20 +943,19 @@ namespace com.priroza.udpconfigc
 					{
 						if (line.StartsWith("msgctxt "))
 						{
-							// 8, 6 and 7 are the lengths of "msgctxt ", "msgid " and "msgstr ".
-							msgCtxt = DecodeString(line, 8);
+							msgCtxt = DecodeString(line, "msgctxt ".Length);
 							state = State.InMsgCtxt;
 						}
 						else if (line.StartsWith("msgid "))
 						{
-							msgId = DecodeString(line, 6);
+							msgId = DecodeString(line, "msgid ".Length);
 							state = State.InMsgId;
 						}
 						else if (line.StartsWith("msgstr "))
 						{
 							msgStrIndex = previousEntryLength;
 							msgStrEnd = entryLength;
-							msgStr = DecodeString(line, 7);
+							msgStr = DecodeString(line, "msgstr ".Length);
 							state = State.InMsgStr;
 						}
 						else

@@ -19,7 +19,7 @@ namespace com.priroza.udpconfigc.UI.Model
 
     private RootConfigItem rootItem;
     private List<string> manualHostList = new List<string>();
-    private static string hostsConfigFile = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "OfficeMaster"), "udpconfc"), "hosts.xml");
+    private static string hostsConfigFile = Path.Combine(Path.Combine(Constants.CompanyApplicationDataFolder, "udpconfc"), "hosts.xml");
     #region Ctors
     public DeviceTreeModel()
     {

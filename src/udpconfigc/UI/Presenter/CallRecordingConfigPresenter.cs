@@ -107,9 +107,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			{
 				try
 				{
-					// The config tool is bound to port 20000 of the host, and the call browser to
-					// port 20001.
-					configTool = new Domain.Services.CallRecordingConfigToolService(configItem.HostName, 20000);
+					configTool = new Domain.Services.CallRecordingConfigToolService(configItem.HostName, (int)CallRecordingConfigItem.ServiceNames.RecordingService);
 				}
 				catch { }
 			}
@@ -122,7 +120,7 @@ namespace com.priroza.udpconfigc.UI.Presenter
 			{
 				try
 				{
-					callBrowser = new Domain.Services.CallBrowserService(configItem.HostName, 20001);
+					callBrowser = new Domain.Services.CallBrowserService(configItem.HostName, (int)CallRecordingConfigItem.ServiceNames.IndexingService);
 				}
 				catch { }
 			}

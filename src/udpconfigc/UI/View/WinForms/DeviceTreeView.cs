@@ -179,7 +179,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms
             // The image list holds five consecutive images per operation state, one per item type.
             // Example: state 2, type 3 gives 2*5+3 = 13. Item types must stay below 5, and states
             // must stay below 5 because only 25 images are loaded.
-            listViewItem.ImageIndex = ((int)configItem.OperationState * 5) + (int)configItem.ItemType;
+            listViewItem.ImageIndex = ((int)configItem.OperationState * (int)ConfigItemType.Max) + (int)configItem.ItemType;
         }
 
         /// <summary>

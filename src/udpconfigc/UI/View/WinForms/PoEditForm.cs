@@ -163,10 +163,10 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
 
         private void LoadCatalogs() {
             catalogs.Clear();
-            // Every Lang value from English up to, but not including, 3 is loaded in order.
+            // Every Lang value from English up to, but not including, Max is loaded in order.
             // catalogs[0] is English and supplies the row keys, and table columns follow this same
             // order.
-            for (Lang lang = Lang.English; (int)lang < 3; ++lang) {
+            for (Lang lang = Lang.English; lang < Lang.Max; ++lang) {
                 CatalogInfo info = new CatalogInfo(lang);
                 catalogs.Add(info);
             }
