@@ -12,8 +12,6 @@ namespace com.priroza
     {
       get
       { 
-        // CodeBase is a file URI; UriBuilder.Path keeps it escaped, so unescaping turns "%20" back
-        // into a space before taking the directory.
         return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CompanyName);
       }
     }
@@ -21,6 +19,8 @@ namespace com.priroza
     {
       get
       {
+        // CodeBase is a file URI; UriBuilder.Path keeps it escaped, so unescaping turns "%20" back
+        // into a space before taking the directory.
         UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
         return Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path));
       }

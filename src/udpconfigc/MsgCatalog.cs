@@ -935,8 +935,7 @@ namespace com.priroza.udpconfigc
 					// Taken before appending, so a msgstr line's start offset is known.
 					int previousEntryLength = entry.Length;
 					entry += line;
-					string lineBreak = Environment.NewLine;
-					entry += lineBreak;
+					entry += Environment.NewLine;
 					int entryLength = entry.Length;
 					line = line.Trim();
 					if (!line.StartsWith("#"))

@@ -366,7 +366,7 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
         }
 
         private void dataGridViewTranslations_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e) {
-            if (e.ColumnIndex == 0 && (string)dataGridViewTranslations.Columns[0].DataPropertyName == "Message ID") {
+            if (e.ColumnIndex == 0 && dataGridViewTranslations.Columns[0].DataPropertyName == "Message ID") {
                 L.Key key = e.Value as L.Key;
                 if (key != null) {
                     if (key.MsgCtxt != null) {
@@ -536,10 +536,8 @@ namespace com.priroza.udpconfigc.UI.View.WinForms {
                             long segmentSize = fileStream.Length < 4096 ? fileStream.Length : 4096;
                             byte[] seg = new byte[segmentSize];
                             int bytesRead = 0;
-                            long bytesTotal = 0;
                             while ((bytesRead = fileStream.Read(seg, 0, seg.Length)) != 0) {
                                 stream.Write(seg, 0, bytesRead);
-                                bytesTotal += segmentSize;
                             }
                         }
                     }
